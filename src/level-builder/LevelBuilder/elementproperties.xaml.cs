@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using LevelBuilder.LevelElements;
+using Trigger = LevelBuilder.LevelElements.Trigger;
 
 namespace LevelBuilder
 {

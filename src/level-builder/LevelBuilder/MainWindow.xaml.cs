@@ -9,6 +9,7 @@ using System.Windows.Media.Imaging;
 using System.Linq;
 using System.Xml;
 using LevelBuilder.LevelElements;
+using Trigger = LevelBuilder.LevelElements.Trigger;
 using System.Globalization;
 using Microsoft.Win32;
 using System.Diagnostics;

@@ -1,0 +1,11 @@
+namespace LevelBuilder.LevelElements
+{
+	public enum ElementType
+	{
+		Block,
+		Prop,
+		Trigger,
+		Receiver,
+		Player
+	}
+}
