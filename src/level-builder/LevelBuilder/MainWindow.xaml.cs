@@ -531,7 +531,11 @@ namespace LevelBuilder
             }
             else if (this.gameCanvas.RemoveMode)
             {
-                RemoveElement(cellCol, cellRow);
+                ElementType? element = _elementMatrix[cellCol][cellRow];
+                if (element != ElementType.Player || element == null)
+                {
+                    RemoveElement(cellCol, cellRow);
+                }
             }
             else if (_currentSelectedAsset != null)
             {
