@@ -338,6 +338,8 @@ namespace LevelBuilder
 
                 XmlElement root = doc["GridElements"];
 
+                _elementMatrix[(int)_playerStart.X][(int)_playerStart.Y] = _elementMatrix[(int)_playerFinish.X][(int)_playerFinish.Y] = null;
+
                 XmlElement finish = root["PlayerFinish"];
                 _playerFinish = new Point(int.Parse(finish.GetAttribute("Col")), int.Parse(finish.GetAttribute("Row")));
                 _elementMatrix[(int)_playerFinish.X][(int)_playerFinish.Y] = ElementType.Player;
@@ -768,7 +770,16 @@ namespace LevelBuilder
             {
                 Process game = new Process();
                 game.StartInfo = new ProcessStartInfo(@"Game\VampirePuzzle.exe", @"Game\temp.xml");
-                game.Start();
+                try
+                {
+                    game.Start();
+                }
+                catch (Exception ex)
+                {
+                    ShowError("Failed to run the game!\nException: {0}", ex.Message);
+                    File.Delete(@"Game\temp.xml");
+                    return;
+                }
                 this.Cursor = Cursors.Wait;
                 game.WaitForExit();
                 this.Cursor = Cursors.Arrow;
