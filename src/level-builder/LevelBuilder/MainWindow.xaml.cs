@@ -148,22 +148,22 @@ namespace LevelBuilder
                 _presetElements[ElementType.Receiver] = new Receiver[receivers.ChildNodes.Count];
                 foreach (XmlElement receiver in receivers.ChildNodes)
                 {
-                    Receiver triggerElement = ReadBaseElements(ElementType.Receiver, receiver) as Receiver;
+                    Receiver receiverElement = ReadBaseElements(ElementType.Receiver, receiver) as Receiver;
 
                     string assetOpenName = receiver.GetAttribute("assetOpenName");
                     if (!File.Exists(@"Data\Receivers\" + assetOpenName))
                     {
                         ShowError("<Receiver> asset file not found!\nAssetFile: Data\\Receivers\\{0}", assetOpenName);
-                        triggerElement = null;
+                        receiverElement = null;
                     }
 
-                    if (triggerElement == null)
+                    if (receiverElement == null)
                     { this.Close(); return; }
 
-                    triggerElement.SetStateAssets(assetOpenName);
-                    _presetElements[ElementType.Receiver][triggerElement.ID] = triggerElement;
+                    receiverElement.SetStateAssets(assetOpenName);
+                    _presetElements[ElementType.Receiver][receiverElement.ID] = receiverElement;
 
-                    ReceiverWrapPanel.Children.Add(CreateAssetButton(triggerElement));
+                    ReceiverWrapPanel.Children.Add(CreateAssetButton(receiverElement));
                 }
 
                 XmlElement props = xmlDocRef["Props"];
