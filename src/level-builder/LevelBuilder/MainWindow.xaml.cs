@@ -241,7 +241,7 @@ namespace LevelBuilder
         private AssetButton CreateAssetButton(BaseElement element)
         {
             AssetButton btn = new AssetButton(element);
-            btn.ButtonPressed += new Action<AssetButton>(BlockElement_Clicked);
+            btn.ButtonPressed += new Action<AssetButton>(AssetButton_Pressed);
             btn.ButtonMargin = new Thickness(ASSET_MARGIN);
             btn.HoverColor = _assetHoverColor;
             btn.SelectedColor = _assetSelectedColor;
@@ -402,7 +402,7 @@ namespace LevelBuilder
             return true;
         }
 
-        private void BlockElement_Clicked(AssetButton assetBtn)
+        private void AssetButton_Pressed(AssetButton assetBtn)
         {
             if (_currentSelectedAsset != null)
                 _currentSelectedAsset.IsSelected = false;
