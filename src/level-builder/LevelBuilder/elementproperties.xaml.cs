@@ -22,7 +22,7 @@ namespace LevelBuilder
 		}
 
 		public bool PickingReceivers { get; set; }
-		public LevelBuilder.LevelElements.BaseElement CurrentElement { get; set; }
+		public BaseElement CurrentElement { get; set; }
 
 
 		public ElementProperties()
@@ -38,7 +38,7 @@ namespace LevelBuilder
 			{
 				if (this.CurrentElement is Trigger)
 				{
-					((this.CurrentElement as Trigger)).SetTriggerState(value);
+					(this.CurrentElement as Trigger).SetTriggerState(value);
 				}
 				else if (this.CurrentElement is Receiver)
 				{
