@@ -10,7 +10,7 @@ using Trigger = LevelBuilder.LevelElements.Trigger;
 namespace LevelBuilder
 {
 	/// <summary>
-	/// Interaction logic for elementproperties.xaml
+	/// Interaction logic for ElementProperties.xaml
 	/// </summary>
 	public partial class ElementProperties : UserControl
 	{
